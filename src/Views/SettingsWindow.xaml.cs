@@ -71,6 +71,10 @@ namespace inNote.Views
         {
             if (_isInitializing) return;
             StartupManager.SetAutostart(CbStartWithWindows.IsChecked == true);
+            // Saved too, because App applies config.StartWithWindows at every start.
+            var config = DataManager.LoadConfig();
+            config.StartWithWindows = CbStartWithWindows.IsChecked == true;
+            DataManager.SaveConfig(config);
         }
 
         private void CbShowGuide_Click(object sender, RoutedEventArgs e)
