@@ -134,10 +134,12 @@ namespace inNote.Views
                 var p = e.GetPosition(this);
                 Point center = new Point(this.Width / 2, this.Height / 2);
                 double currentMouseAngle = Math.Atan2(p.Y - center.Y, p.X - center.X);
-                // Atan2 returns radians, and a move across its plus or minus pi seam shows up as a
-                // jump of about 360 degrees before clamping. Example: 0.1 rad of travel is about
-                // 5.73 degrees.
+                // Atan2 returns radians, and a move across its plus or minus pi seam is brought back
+                // into -180..180 degrees so it does not jump by 360. Example: 0.1 rad of travel is
+                // about 5.73 degrees.
                 double deltaAngle = (currentMouseAngle - _initialMouseAngle) * (180 / Math.PI);
+                if (deltaAngle > 180) deltaAngle -= 360;
+                if (deltaAngle < -180) deltaAngle += 360;
                 double newRotation = _initialRotation + deltaAngle;
 
                 // Rounding comes before clamping, so the stored angle is always one of -15, -10,
@@ -164,7 +166,8 @@ namespace inNote.Views
                 if (Math.Abs(p.X - _clickPosition.X) > 3 || Math.Abs(p.Y - _clickPosition.Y) > 3)
                 {
                     _hasMoved = true;
-                    var point = this.PointToScreen(p);
+                    // The cursor on screen in device-independent units, like Left, Top and the bounds.
+                    var point = new Point(this.Left + p.X, this.Top + p.Y);
 
                     // Subtracting the in-window click offset keeps the grabbed point under the
                     // cursor.
