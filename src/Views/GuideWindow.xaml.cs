@@ -106,7 +106,7 @@ namespace inNote.Views
                 BtnPrev.Visibility = Visibility.Visible;
 
             // Next Button
-            if (_currentSlideIndex == 9)
+            if (_currentSlideIndex == TotalSlides - 1)
                 BtnNext.Visibility = Visibility.Collapsed;
             else
                 BtnNext.Visibility = Visibility.Visible;
@@ -125,7 +125,7 @@ namespace inNote.Views
         private void BtnNext_Click(object sender, RoutedEventArgs e)
         {
             // This bound keeps the index within 0 to 9, so ShowSlide always has a slide to show.
-            if (_currentSlideIndex < 9)
+            if (_currentSlideIndex < TotalSlides - 1)
             {
                 _currentSlideIndex++;
                 ShowSlide();
