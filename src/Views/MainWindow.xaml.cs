@@ -271,11 +271,11 @@ namespace inNote.Views
             double cornerSize = 35;
             // 283 is used as the extent on both axes, so the rotation zones are 35 px squares at
             // the corners of a 283 x 283 area.
-            double h = 283;
+            double noteSize = 283;
             bool isTop = p.Y <= cornerSize;
-            bool isBottom = p.Y >= h - cornerSize;
+            bool isBottom = p.Y >= noteSize - cornerSize;
             bool isLeft = p.X <= cornerSize;
-            bool isRight = p.X >= h - cornerSize;
+            bool isRight = p.X >= noteSize - cornerSize;
 
             return (isTop || isBottom) && (isLeft || isRight);
         }
